@@ -260,10 +260,10 @@ namespace NorraDor
 
             // Cuts the file name off the assembly path, so the .pst is expected in the setup
             // program's own folder.
-            if (myidcpath.Contains("\\"))
+            if (myidcpath.Contains(Path.DirectorySeparatorChar.ToString()))
             {
 
-                myidcpath = myidcpath.Substring(0, myidcpath.LastIndexOf("\\"));
+                myidcpath = myidcpath.Substring(0, myidcpath.LastIndexOf(Path.DirectorySeparatorChar));
             }
             string pstFile = myidcpath + "\\VELRANEX HelpDesk-4.3.0.pst";
             

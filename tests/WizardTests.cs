@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.Win32;
 using SMS.Windows.Forms;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -14,12 +17,20 @@ namespace NorraDor.Tests
     /// </summary>
     public class WizardTests : IDisposable
     {
+        private const string ClientKey = @"SOFTWARE\Wow6432Node\FenvoNix Systems\Help Desk\Version(4.3.0)\Client";
+        private const string AddInKey = @"Software\Wow6432Node\Microsoft\Office\Outlook\Addins\CCSHDBTN.Addin";
         private readonly string root = Path.Combine(Path.GetTempPath(), "NorraDor.Tests", Guid.NewGuid().ToString("N"));
         private readonly SetupWizard wizard = new SetupWizard();
+        private readonly Form[] formsBefore = Application.OpenForms.Cast<Form>().ToArray();
 
         public WizardTests()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            Environment.SetEnvironmentVariable("programfiles", Path.Combine(root, "Program Files"));
+            Environment.SetEnvironmentVariable("SystemRoot", Path.Combine(root, "Windows"));
+            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(SetupWizard).Assembly.Location);
+            Registry.LocalMachine.DeleteSubKeyTree(ClientKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(AddInKey, false);
         }
 
         public void Dispose()
@@ -64,6 +75,37 @@ namespace NorraDor.Tests
             return input;
         }
 
+        private Form MessageBox()
+        {
+            Form box = null;
+            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form != wizard && !formsBefore.Contains(form))) != null);
+            return box;
+        }
+
+        /// <summary>
+        /// Runs the install to LastPage, answering the activation mail's prompt, and gives
+        /// LastPage's title.
+        /// </summary>
+        private string Install(bool addIn, DialogResult answer)
+        {
+            Fill(@"\\Personal Folders\Inbox", addIn);
+            Click("&Next >");
+            Click("&Next >");
+            if (answer != DialogResult.None)
+            {
+                Form box = MessageBox();
+                box.BeginInvoke(new MethodInvoker(delegate { box.DialogResult = answer; }));
+            }
+            WizardPage last = wizard.GetWizardPage("LastPage");
+            WaitFor(() => last.Visible);
+            return last.Controls.OfType<Label>().Select(label => label.Text).First(text => text.StartsWith("Installation"));
+        }
+
+        private string Installed(string name)
+        {
+            return (string)XElement.Load(Path.Combine(root, "share", "CCSHDInstallPath.xml")).Element(name);
+        }
+
         [Fact]
         public void StartOpensOnTheFirstPageAndNextWalksToInputPage()
         {
@@ -90,6 +132,83 @@ namespace NorraDor.Tests
             Assert.Equal(Path.Combine(root, "share"), input.GetParam("NetworkFolderPath"));
             Assert.Equal(true, input.GetParam("AddInFlag"));
             Assert.NotNull(input.GetParam("OutlookApplication"));
+        }
+
+        [Fact]
+        public void InstallImportsCopiesRegistersAndSendsTheMail()
+        {
+            Assert.Equal("Installation Complete", Install(true, DialogResult.OK));
+
+            string share = Path.Combine(root, "share");
+            Outlook.NameSpace outlook = new Outlook.ApplicationClass().GetNamespace("MAPI");
+            Assert.Equal(new[] { "Personal Folders" }, outlook.Folders.Cast<Outlook.MAPIFolder>().Select(store => store.Name));
+            Outlook.MAPIFolder helpDesk = outlook.Folders["Personal Folders"].Folders["Inbox"].Folders["Help Desk"];
+            Outlook.MAPIFolder[] subfolders = helpDesk.Folders.Cast<Outlook.MAPIFolder>().ToArray();
+            Assert.Equal(new[] { "Closed Tickets", "Open Tickets" }, subfolders.Select(folder => folder.Name));
+            Assert.All(subfolders.Concat(new[] { helpDesk }), folder => Assert.Equal(share, folder.WebViewURL));
+
+            foreach (string file in new[] { "IsLicense40.dll", "CCSHD430.dll", "ccssafe.dll", "CCSHDBTN.dll" })
+            {
+                Assert.True(File.Exists(Path.Combine(share, file)), file);
+                Assert.Equal(file != "IsLicense40.dll", File.Exists(Path.Combine(root, "client", file)));
+            }
+            Assert.True(File.Exists(Path.Combine(root, "Program Files (x86)", "FenvoNix ", "IsLicense40.dll")));
+
+            Assert.Equal(@"\\Personal Folders\Inbox\Help Desk", Installed("PSTIstallPath"));
+            Assert.Equal(Path.Combine(root, "client"), Installed("ClientInstallPath"));
+            Assert.Equal("4.3.0", Installed("CCSHDVersion"));
+            Assert.Equal("True", Installed("CCSHDBtnAddin"));
+
+            RegistryKey key = Registry.LocalMachine.OpenSubKey(ClientKey);
+            Assert.Equal(@"\\Personal Folders\Inbox\Help Desk", key.GetValue("HelpDeskPath"));
+            Assert.Equal("true", key.GetValue("IsInstallSetup"));
+            Assert.Equal("4.3.0", key.GetValue("CCSHDVersion"));
+            Assert.Equal(3, Registry.LocalMachine.OpenSubKey(AddInKey).GetValue("LoadBehavior"));
+
+            string mail = File.ReadAllText(Directory.GetFiles(Profile, "Sent *.txt").Single());
+            Assert.Contains("To: sales@vendor.example", mail);
+            Assert.Contains("Subject: Installation of VELRANEX HelpDesk 4.3.0", mail);
+        }
+
+        [Fact]
+        public void InstallWithoutTheAddInKeepsTheButtonOnTheShareAndMailCancelSendsNone()
+        {
+            Assert.Equal("Installation Complete", Install(false, DialogResult.Cancel));
+
+            Assert.True(File.Exists(Path.Combine(root, "share", "CCSHDBTN.dll")));
+            Assert.False(File.Exists(Path.Combine(root, "client", "CCSHDBTN.dll")));
+            Assert.True(File.Exists(Path.Combine(root, "client", "CCSHD430.dll")));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(AddInKey));
+            Assert.Equal("False", Installed("CCSHDBtnAddin"));
+            Assert.Empty(Directory.GetFiles(Profile, "Sent *.txt"));
+        }
+
+        [Fact]
+        public void InstallFailsWhenTheStoreIsAlreadyMounted()
+        {
+            Directory.CreateDirectory(Path.Combine(Profile, "Personal Folders", "Inbox"));
+            Directory.CreateDirectory(Path.Combine(Profile, "VELRANEX HelpDesk-4.3.0", "Help Desk"));
+
+            Assert.Equal("Installation Failed!", Install(true, DialogResult.None));
+            Assert.Contains(wizard.GetWizardPage("LastPage").Controls.OfType<Label>(),
+                label => label.Text.Contains(": \r\nVELRANEX HelpDesk-4.3.0 Store already exists.\r\n"));
+            Assert.False(Directory.Exists(Path.Combine(Profile, "Personal Folders", "Inbox", "Help Desk")));
+        }
+
+        [Fact]
+        public void CancelDuringTheMailPromptEndsTheInstallAndClosesTheWizard()
+        {
+            Fill(@"\\Personal Folders\Inbox", true);
+            Click("&Next >");
+            Click("&Next >");
+            MessageBox();
+            Click("Cancel");
+
+            Thread worker = (Thread)typeof(ProcessingPage).GetField("MainThread", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(wizard.GetWizardPage("ProcessingPage"));
+            Assert.True(worker.Join(10000));
+            Assert.True(wizard.IsDisposed);
+            Assert.Empty(Directory.GetFiles(Profile, "Sent *.txt"));
         }
     }
 }
