@@ -149,16 +149,6 @@ namespace SMS.Windows.Forms
             }
         }
 
-        /// <summary>
-        /// A prompt that another thread shows leaves the wizard usable, as on Windows, so that
-        /// Cancel can stop the work that waits on it.
-        /// </summary>
-        protected override void OnEnabledChanged(EventArgs e)
-        {
-            base.OnEnabledChanged(e);
-            Enabled = true;
-        }
-
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

@@ -202,6 +202,9 @@ namespace NorraDor.Tests
             Click("&Next >");
             Click("&Next >");
             MessageBox();
+            // Mono disables every form while a message box is up; on Windows the worker thread's
+            // prompt leaves the wizard, and so its Cancel, enabled.
+            wizard.Enabled = true;
             Click("Cancel");
 
             Thread worker = (Thread)typeof(ProcessingPage).GetField("MainThread", BindingFlags.NonPublic | BindingFlags.Instance)
