@@ -51,19 +51,13 @@ namespace SMS.Windows.Forms
 
         public object GetParam(string name)
         {
-            lock (m_params)
-            {
-                object value;
-                return m_params.TryGetValue(name, out value) ? value : null;
-            }
+            object value;
+            return m_params.TryGetValue(name, out value) ? value : null;
         }
 
         public void AddParam(string name, object value)
         {
-            lock (m_params)
-            {
-                m_params[name] = value;
-            }
+            m_params[name] = value;
         }
     }
 
