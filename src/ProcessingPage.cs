@@ -427,9 +427,13 @@ namespace NorraDor
                         process.StartInfo.CreateNoWindow = true;
 
                         process.Start();
-                        // Each registration finishes before the next file is handled; the exit
-                        // code is not checked.
+                        // Each registration finishes before the next file is handled; a
+                        // nonzero exit code fails the install.
                         process.WaitForExit();
+                        if (process.ExitCode != 0)
+                        {
+                            throw new Exception("Failed to register " + file + ". Please contact administrator.");
+                        }
                         Utils.LogManager.write("file registered successfully.");
                        
                     }
@@ -437,6 +441,7 @@ namespace NorraDor
                 catch (Exception ex)
                 {
                     Utils.LogManager.write("Exception caught while copy file and registered and Message is: " + ex.Message, "Error");
+                    throw;
                 }
                 try
                 {
@@ -448,6 +453,7 @@ namespace NorraDor
                 catch (Exception ex)
                 {
                     Utils.LogManager.write("Processing page: DoActualProcessing(): Error Occured in copy File in Network Folder.: Err Msg: " + ex.Message, "Error");
+                    throw;
                 }
             }
 
@@ -537,6 +543,7 @@ namespace NorraDor
             catch (Exception ex)
             {
                 Utils.LogManager.write("Processing page: DoActualProcessing(): Error Occured in Registry Entry: Err Msg: " + ex.Message, "Error");
+                throw;
             }
 
             // Shown from the worker thread and blocks it until answered; Cancel skips only the
@@ -586,6 +593,7 @@ namespace NorraDor
                 catch (Exception ex)
                 {
                     Utils.LogManager.write("Processing page: DoActualProcessing(): Error Occured in Creating Addin Registry: Err Msg: " + ex.Message, "Error");
+                    throw;
                 }
             }
             try

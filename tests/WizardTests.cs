@@ -19,6 +19,7 @@ namespace NorraDor.Tests
     {
         private const string ClientKey = @"SOFTWARE\Wow6432Node\FenvoNix Systems\Help Desk\Version(4.3.0)\Client";
         private const string AddInKey = @"Software\Wow6432Node\Microsoft\Office\Outlook\Addins\CCSHDBTN.Addin";
+        private static readonly string[] ClientFiles = { "IsLicense40.dll", "CCSHD430.dll", "ccssafe.dll", "CCSHDBTN.dll" };
         private readonly string root = Path.Combine(Path.GetTempPath(), "NorraDor.Tests", Guid.NewGuid().ToString("N"));
         private readonly SetupWizard wizard = new SetupWizard();
         private readonly Form[] formsBefore = Application.OpenForms.Cast<Form>().ToArray();
@@ -147,7 +148,7 @@ namespace NorraDor.Tests
             Assert.Equal(new[] { "Closed Tickets", "Open Tickets" }, subfolders.Select(folder => folder.Name));
             Assert.All(subfolders.Concat(new[] { helpDesk }), folder => Assert.Equal(share, folder.WebViewURL));
 
-            foreach (string file in new[] { "IsLicense40.dll", "CCSHD430.dll", "ccssafe.dll", "CCSHDBTN.dll" })
+            foreach (string file in ClientFiles)
             {
                 Assert.True(File.Exists(Path.Combine(share, file)), file);
                 Assert.Equal(file != "IsLicense40.dll", File.Exists(Path.Combine(root, "client", file)));
@@ -193,6 +194,57 @@ namespace NorraDor.Tests
             Assert.Contains(wizard.GetWizardPage("LastPage").Controls.OfType<Label>(),
                 label => label.Text.Contains(": \r\nVELRANEX HelpDesk-4.3.0 Store already exists.\r\n"));
             Assert.False(Directory.Exists(Path.Combine(Profile, "Personal Folders", "Inbox", "Help Desk")));
+        }
+
+        /// <summary>
+        /// Installs from a folder of the client files where regsvr32 refuses an empty ccssafe.dll,
+        /// or, without the add-in, CCSHDBTN.dll, which then goes to the share alone, is missing.
+        /// </summary>
+        [Theory]
+        [InlineData("ccssafe.dll", true)]
+        [InlineData("CCSHDBTN.dll", false)]
+        public void InstallFailsWhenAClientFileCannotBeRegisteredOrCopied(string file, bool addIn)
+        {
+            string source = Directory.CreateDirectory(Path.Combine(root, "source")).FullName;
+            foreach (string client in ClientFiles)
+            {
+                File.Copy(client, Path.Combine(source, client));
+            }
+            if (addIn)
+            {
+                File.WriteAllText(Path.Combine(source, file), "");
+            }
+            else
+            {
+                File.Delete(Path.Combine(source, file));
+            }
+            Environment.CurrentDirectory = source;
+
+            Assert.Equal("Installation Failed!", Install(addIn, DialogResult.None));
+            Assert.Contains(wizard.GetWizardPage("LastPage").Controls.OfType<Label>(), label => label.Text.Contains(file));
+            Assert.False(File.Exists(Path.Combine(root, "share", "CCSHDInstallPath.xml")));
+        }
+
+        /// <summary>
+        /// Mono keeps a registry key as a folder: a file in its place fails CreateSubKey, as a
+        /// missing right does on Windows.
+        /// </summary>
+        [Theory]
+        [InlineData("fenvonix systems/help desk/version(4.3.0)/client", DialogResult.None)]
+        [InlineData("microsoft/office/outlook/addins/ccshdbtn.addin", DialogResult.Cancel)]
+        public void InstallFailsWhenARegistryKeyCannotBeCreated(string key, DialogResult answer)
+        {
+            string blocked = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", "software", "wow6432node", key);
+            Directory.CreateDirectory(Path.GetDirectoryName(blocked));
+            File.WriteAllText(blocked, "");
+            try
+            {
+                Assert.Equal("Installation Failed!", Install(true, answer));
+            }
+            finally
+            {
+                File.Delete(blocked);
+            }
         }
 
         [Fact]
