@@ -416,23 +416,25 @@ namespace NorraDor
 
                         Utils.LogManager.write("Client: Copy File : " + file + "; Path: " + clientFile);
 
-                        Process process = new Process();
-                        // Configure the process using the StartInfo properties.
-                        process.StartInfo.FileName = "regsvr32.exe";
-                        // The working directory is clientFolder, so the bare name refers to the
-                        // copy just made; /s suppresses regsvr32's dialogs.
-                        process.StartInfo.Arguments = file + " /s";
-                        process.StartInfo.WorkingDirectory = clientFolder;
-                        // Make sure we don't create a window
-                        process.StartInfo.CreateNoWindow = true;
-
-                        process.Start();
-                        // Each registration finishes before the next file is handled; a
-                        // nonzero exit code fails the install.
-                        process.WaitForExit();
-                        if (process.ExitCode != 0)
+                        using (Process process = new Process())
                         {
-                            throw new Exception("Failed to register " + file + ". Please contact administrator.");
+                            // Configure the process using the StartInfo properties.
+                            process.StartInfo.FileName = "regsvr32.exe";
+                            // The working directory is clientFolder, so the bare name refers to the
+                            // copy just made; /s suppresses regsvr32's dialogs.
+                            process.StartInfo.Arguments = file + " /s";
+                            process.StartInfo.WorkingDirectory = clientFolder;
+                            // Make sure we don't create a window
+                            process.StartInfo.CreateNoWindow = true;
+
+                            process.Start();
+                            // Each registration finishes before the next file is handled; a
+                            // nonzero exit code fails the install.
+                            process.WaitForExit();
+                            if (process.ExitCode != 0)
+                            {
+                                throw new Exception("Failed to register " + file + ". Please contact administrator.");
+                            }
                         }
                         Utils.LogManager.write("file registered successfully.");
                        
@@ -539,6 +541,7 @@ namespace NorraDor
                 key.SetValue("IsInstallSetup", "true");
                 key.SetValue("CCSHDVersion", "4.3.0");
                 Utils.LogManager.write("all value are stored in Registry Entry (SOFTWARE\\FenvoNix Systems\\Help Desk\\Setup)");
+                key.Close();
             }
             catch (Exception ex)
             {
@@ -589,6 +592,7 @@ namespace NorraDor
                     // LoadBehavior 3 makes Outlook load the add-in at startup; it must be a DWORD.
                     keyBtn.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                     Utils.LogManager.write("Addin Registry is created.");
+                    keyBtn.Close();
                 }
                 catch (Exception ex)
                 {
