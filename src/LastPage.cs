@@ -52,7 +52,7 @@ namespace NorraDor
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager ressources = new System.ComponentModel.ComponentResourceManager(typeof(LastPage));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LastPage));
             label1 = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(base.m_headerPicture)).BeginInit();
             this.SuspendLayout();
@@ -63,7 +63,7 @@ namespace NorraDor
             // 
             // m_headerPicture
             // 
-            this.m_headerPicture.Image = ((System.Drawing.Image)(ressources.GetObject("m_headerPicture.Image")));
+            this.m_headerPicture.Image = ((System.Drawing.Image)(resources.GetObject("m_headerPicture.Image")));
             // 
             // label1
             // 

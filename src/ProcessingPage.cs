@@ -256,16 +256,16 @@ namespace NorraDor
             {
                 app = new Microsoft.Office.Interop.Outlook.ApplicationClass();
             }
-            string myidcpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string setupFolder = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
             // Cuts the file name off the assembly path, so the .pst is expected in the setup
             // program's own folder.
-            if (myidcpath.Contains(Path.DirectorySeparatorChar.ToString()))
+            if (setupFolder.Contains(Path.DirectorySeparatorChar.ToString()))
             {
 
-                myidcpath = myidcpath.Substring(0, myidcpath.LastIndexOf(Path.DirectorySeparatorChar));
+                setupFolder = setupFolder.Substring(0, setupFolder.LastIndexOf(Path.DirectorySeparatorChar));
             }
-            string pstFile = myidcpath + "\\VELRANEX HelpDesk-4.3.0.pst";
+            string pstFile = setupFolder + "\\VELRANEX HelpDesk-4.3.0.pst";
             
             Utils.LogManager.write("Processing Page: DoActualProcessing() PSTFile Path: " + pstFile);
 
@@ -320,15 +320,15 @@ namespace NorraDor
             System.Collections.IEnumerator enumHelpDeskFolder = hdStore.Folders.GetEnumerator();
 
             Outlook.MAPIFolder helpDeskFolder = null;
-            Outlook.MAPIFolder helpDeskFolder1;
+            Outlook.MAPIFolder folder;
             while (enumHelpDeskFolder.MoveNext())
             {
-                helpDeskFolder1 = (Outlook.MAPIFolder)enumHelpDeskFolder.Current;
-                Utils.LogManager.write("Processing Page: DoActualProcessing() Under HDStrore Current Folder Name: " + helpDeskFolder1.Name);
+                folder = (Outlook.MAPIFolder)enumHelpDeskFolder.Current;
+                Utils.LogManager.write("Processing Page: DoActualProcessing() Under HDStrore Current Folder Name: " + folder.Name);
 
-                if (helpDeskFolder1.Name.Contains("Help Desk"))
+                if (folder.Name.Contains("Help Desk"))
                 {
-                    helpDeskFolder = helpDeskFolder1;
+                    helpDeskFolder = folder;
                     break;
                 }
             }
@@ -482,14 +482,14 @@ namespace NorraDor
                 // <InstallInfo><PSTIstallPath>path</PSTIstallPath><ClientInstallPath>path</ClientInstallPath><CCSHDVersion>4.3.0</CCSHDVersion><CCSHDBtnAddin>True</CCSHDBtnAddin></InstallInfo>.
                 XmlNode xmlDocMasterNode = xmlDoc.CreateNode("element", "InstallInfo", "");
 
-                XmlNode xsmlPSTPath = xmlDoc.CreateNode("element", "PSTIstallPath", "");
+                XmlNode xmlPSTPath = xmlDoc.CreateNode("element", "PSTIstallPath", "");
 
                 XmlNode xmlClientSetupPath = xmlDoc.CreateNode("element", "ClientInstallPath", "");
                 XmlNode xmlVersion = xmlDoc.CreateNode("element", "CCSHDVersion", "");
 
                 XmlNode xmlAddinFlag = xmlDoc.CreateNode("element", "CCSHDBtnAddin", "");
 
-                xsmlPSTPath.InnerText = tempHdFolder.FullFolderPath;
+                xmlPSTPath.InnerText = tempHdFolder.FullFolderPath;
 
                 Utils.LogManager.write("XML File:  <PSTIstallPath> node value: " + tempHdFolder.FullFolderPath);
 
@@ -505,7 +505,7 @@ namespace NorraDor
 
 
 
-                xmlDocMasterNode.AppendChild(xsmlPSTPath);
+                xmlDocMasterNode.AppendChild(xmlPSTPath);
                 xmlDocMasterNode.AppendChild(xmlClientSetupPath);
                 xmlDocMasterNode.AppendChild(xmlVersion);
                 xmlDocMasterNode.AppendChild(xmlAddinFlag);
