@@ -162,9 +162,7 @@ namespace NorraDor
                 SMS.Windows.Forms.WizardButton.None);
 
 
-            ThreadStart MainThreadStartInfo = null;
-            MainThreadStartInfo = new ThreadStart(this.MainThreadProc);
-            MainThread = new Thread(MainThreadStartInfo);
+            MainThread = new Thread(this.MainThreadProc);
 
             // Outlook COM objects and the MessageBox shown later need a single-threaded apartment;
             // this must be set before Start.
@@ -299,15 +297,14 @@ namespace NorraDor
             enumStores = outlookNameSpace.Folders.GetEnumerator();
 
             Outlook.MAPIFolder hdStore = null;
-            Outlook.MAPIFolder RootFolder1;
             while (enumStores.MoveNext())
             {
-                RootFolder1 = (Outlook.MAPIFolder)enumStores.Current;
-                Utils.LogManager.write("Processing Page: DoActualProcessing() Enumrate Current Folder Name: " + RootFolder1.Name);
+                RootFolder = (Outlook.MAPIFolder)enumStores.Current;
+                Utils.LogManager.write("Processing Page: DoActualProcessing() Enumrate Current Folder Name: " + RootFolder.Name);
 
-                if (RootFolder1.Name.Contains("VELRANEX HelpDesk-4.3.0"))
+                if (RootFolder.Name.Contains("VELRANEX HelpDesk-4.3.0"))
                 {
-                    hdStore = RootFolder1;
+                    hdStore = RootFolder;
                     break;
                 }
             }
@@ -462,10 +459,8 @@ namespace NorraDor
             #region Copy ViewFile in Network folder
             try
             {
-                String ViewFilesPath;
-                ViewFilesPath = networkFolder;
                 // Every folder in the imported tree gets the network folder path as its web view.
-                SetViewPagetoAllFolder(tempHdFolder, ViewFilesPath);
+                SetViewPagetoAllFolder(tempHdFolder, networkFolder);
             }
             catch (Exception ex)
             {
@@ -639,8 +634,7 @@ namespace NorraDor
             StringBuilder sbPath = new StringBuilder(256);
             // The call returns 0 only where no WOW64 system directory exists, so a nonzero result
             // means 64-bit Windows.
-            int i = GetSystemWow64Directory(sbPath, (uint)sbPath.Length);
-            return (i != 0);
+            return GetSystemWow64Directory(sbPath, (uint)sbPath.Length) != 0;
         }
 
         /// <summary>
