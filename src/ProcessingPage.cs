@@ -353,13 +353,13 @@ namespace NorraDor
             Utils.LogManager.write("Processing Page: DoActualProcessing() HDStore Remove from personal folder.");
             // This lookup uses the exact name "Help Desk", while the search above matched any name
             // containing it.
-            Outlook.MAPIFolder tempHdFolder = selectedFolder.Folders["Help Desk"];
-            if (tempHdFolder == null)
+            Outlook.MAPIFolder installedHdFolder = selectedFolder.Folders["Help Desk"];
+            if (installedHdFolder == null)
             {
                 Utils.LogManager.write("Processing Page: DoActualProcessing() Failed to locate VELRANEX HelpDesk folder.", "error");
                 throw new Exception("Failed to locate VELRANEX HelpDesk folder. Please contact administrator.");
             }
-            Utils.LogManager.write("Processing Page: DoActualProcessing() Final HelpDesk Folder Path: " + tempHdFolder.FullFolderPath);
+            Utils.LogManager.write("Processing Page: DoActualProcessing() Final HelpDesk Folder Path: " + installedHdFolder.FullFolderPath);
 
             // The last entry must not be IsLicense40.dll: clientFolder after the loop is what the
             // XML records, and that file switches it to a system folder.
@@ -460,7 +460,7 @@ namespace NorraDor
             try
             {
                 // Every folder in the imported tree gets the network folder path as its web view.
-                SetViewPagetoAllFolder(tempHdFolder, networkFolder);
+                SetViewPagetoAllFolder(installedHdFolder, networkFolder);
             }
             catch (Exception ex)
             {
@@ -484,9 +484,9 @@ namespace NorraDor
 
                 XmlNode xmlAddinFlag = xmlDoc.CreateNode("element", "CCSHDBtnAddin", "");
 
-                xmlPSTPath.InnerText = tempHdFolder.FullFolderPath;
+                xmlPSTPath.InnerText = installedHdFolder.FullFolderPath;
 
-                Utils.LogManager.write("XML File:  <PSTIstallPath> node value: " + tempHdFolder.FullFolderPath);
+                Utils.LogManager.write("XML File:  <PSTIstallPath> node value: " + installedHdFolder.FullFolderPath);
 
                 xmlClientSetupPath.InnerText = clientFolder;
                 Utils.LogManager.write("XML File:  <ClientInstallPath> node value: " + clientFolder);
@@ -531,7 +531,7 @@ namespace NorraDor
                     Registry.LocalMachine.CreateSubKey(@"SOFTWARE\FenvoNix Systems\Help Desk\Version(4.3.0)\Client");
                 }
 
-                key.SetValue("HelpDeskPath", tempHdFolder.FullFolderPath);
+                key.SetValue("HelpDeskPath", installedHdFolder.FullFolderPath);
                 // Both values are stored as strings, not as a boolean or a number.
                 key.SetValue("IsInstallSetup", "true");
                 key.SetValue("CCSHDVersion", "4.3.0");
@@ -602,7 +602,7 @@ namespace NorraDor
                 selectedFolder = null;
                 helpDeskFolder = null;
                 hdStore = null;
-                tempHdFolder = null;
+                installedHdFolder = null;
                 outlookNameSpace = null;
                 app = null;
                 // Cleared so later pages do not reuse the instance that is quit here.
