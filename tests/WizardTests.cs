@@ -44,11 +44,18 @@ namespace NorraDor.Tests
             get { return Path.Combine(root, "data", "Outlook"); }
         }
 
-        private static void WaitFor(Func<bool> done)
+        /// <summary>
+        /// Waits, running the wizard's messages unless the worker thread's prompt is up: Mono's
+        /// drawing is not safe on two threads at once.
+        /// </summary>
+        private static void WaitFor(Func<bool> done, bool runWizard = true)
         {
             for (int i = 0; i < 3000 && !done(); i++)
             {
-                Application.DoEvents();
+                if (runWizard)
+                {
+                    Application.DoEvents();
+                }
                 Thread.Sleep(10);
             }
             Assert.True(done());
@@ -76,11 +83,23 @@ namespace NorraDor.Tests
             return input;
         }
 
+        /// <summary>
+        /// Whether a form beside those open before the test and the wizard is open.
+        /// </summary>
+        private bool PromptUp
+        {
+            get { return Application.OpenForms.Count > formsBefore.Length + 1; }
+        }
+
+        /// <summary>
+        /// Waits for the worker thread's prompt and gives it time to paint, as Mono's drawing
+        /// also breaks when a thread is aborted while it paints.
+        /// </summary>
         private Form MessageBox()
         {
-            Form box = null;
-            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form != wizard && !formsBefore.Contains(form))) != null);
-            return box;
+            WaitFor(() => PromptUp, false);
+            Thread.Sleep(500);
+            return Application.OpenForms.Cast<Form>().Single(form => form != wizard && !formsBefore.Contains(form));
         }
 
         /// <summary>
@@ -96,6 +115,7 @@ namespace NorraDor.Tests
             {
                 Form box = MessageBox();
                 box.BeginInvoke(new MethodInvoker(delegate { box.DialogResult = answer; }));
+                WaitFor(() => !PromptUp, false);
             }
             WizardPage last = wizard.GetWizardPage("LastPage");
             WaitFor(() => last.Visible);
